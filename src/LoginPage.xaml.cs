@@ -14,8 +14,8 @@ namespace MusicApp
 {
     public sealed partial class LoginPage : Page
     {
-        private const string LOGIN_URL = "https://accounts.example/api/login.js";
-        private const string REGISTER_URL = "https://accounts.example/api/register.js";
+        private static readonly string LOGIN_URL = (string)Application.Current.Resources["AccountsServiceUrl"] + "login.js";
+        private static readonly string REGISTER_URL = (string)Application.Current.Resources["AccountsServiceUrl"] + "register.js";
         private const string USER_TOKEN_KEY = "UserToken";
         private const string USER_EMAIL_KEY = "UserEmail";
 
@@ -276,6 +276,9 @@ namespace MusicApp
                     return;
                 }
 
+                // The deferral holds the dialog open while the service is awaited, so a Cancel set
+                // after the reply still keeps it open with the error shown.
+                var deferral = args.GetDeferral();
                 try
                 {
                     using (var httpClient = new HttpClient())
@@ -325,6 +328,10 @@ namespace MusicApp
                     errorText.Text = $"Network error: {ex.Message}";
                     errorText.Visibility = Visibility.Visible;
                     args.Cancel = true;
+                }
+                finally
+                {
+                    deferral.Complete();
                 }
             };
 
