@@ -129,10 +129,10 @@ namespace MusicApp
                 ProgressSlider.Maximum = duration.TotalSeconds;
                 ProgressSlider.Value = position.TotalSeconds;
 
-                // The format shows minutes and zero-padded seconds. For example, a position of 75
-                // seconds reads "1:15" and 5 seconds reads "0:05".
-                CurrentTimeText.Text = position.ToString(@"m\:ss");
-                TotalTimeText.Text = duration.ToString(@"m\:ss");
+                // Below an hour the format shows minutes and zero-padded seconds: 75 seconds reads
+                // "1:15" and 5 seconds "0:05". From an hour on the hours come first, as in "1:05:30".
+                CurrentTimeText.Text = position.ToString(position.TotalHours >= 1 ? @"h\:mm\:ss" : @"m\:ss");
+                TotalTimeText.Text = duration.ToString(duration.TotalHours >= 1 ? @"h\:mm\:ss" : @"m\:ss");
             }
         }
 

@@ -367,9 +367,9 @@ namespace MusicApp
                 ProgressSlider.Maximum = totalDuration.TotalSeconds;
                 ProgressSlider.Value = currentPosition.TotalSeconds;
 
-                // The m:ss format omits hours. For a 1.5 hour mix at 1:05:30, it shows 5:30.
-                CurrentTimeText.Text = currentPosition.ToString(@"m\:ss");
-                TotalTimeText.Text = totalDuration.ToString(@"m\:ss");
+                // Hours are shown from an hour on, so a 1.5 hour mix at 1:05:30 shows 1:05:30.
+                CurrentTimeText.Text = currentPosition.ToString(currentPosition.TotalHours >= 1 ? @"h\:mm\:ss" : @"m\:ss");
+                TotalTimeText.Text = totalDuration.ToString(totalDuration.TotalHours >= 1 ? @"h\:mm\:ss" : @"m\:ss");
             }
         }
 

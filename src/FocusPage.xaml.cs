@@ -345,9 +345,9 @@ namespace MusicApp
                 // Update UI
                 ProgressSlider.Maximum = duration.TotalSeconds;
                 ProgressSlider.Value = position.TotalSeconds;
-                // "m" is the minutes part (0 to 59) of the TimeSpan, so 65 s shows as 1:05.
-                CurrentTimeText.Text = position.ToString(@"m\:ss");
-                TotalTimeText.Text = duration.ToString(@"m\:ss");
+                // Below an hour 65 s shows as 1:05; from an hour on the hours come first, as in 1:00:05.
+                CurrentTimeText.Text = position.ToString(position.TotalHours >= 1 ? @"h\:mm\:ss" : @"m\:ss");
+                TotalTimeText.Text = duration.ToString(duration.TotalHours >= 1 ? @"h\:mm\:ss" : @"m\:ss");
             }
         }
         

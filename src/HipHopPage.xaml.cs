@@ -292,7 +292,7 @@ namespace MusicApp
         private void InitializeProgressTimer()
         {
             progressTimer = new DispatcherTimer();
-            // Ticks twice a second, which is often enough for an m:ss readout.
+            // Ticks twice a second, which is often enough for a seconds readout.
             progressTimer.Interval = TimeSpan.FromMilliseconds(500);
             progressTimer.Tick += ProgressTimer_Tick;
         }
@@ -310,10 +310,10 @@ namespace MusicApp
                 ProgressSlider.Maximum = duration.TotalSeconds;
                 ProgressSlider.Value = position.TotalSeconds;
 
-                // "m" is the minutes field of the TimeSpan (0 to 59). A position of 1:05:30
-                // therefore shows as 5:30.
-                CurrentTimeText.Text = position.ToString(@"m\:ss");
-                TotalTimeText.Text = duration.ToString(@"m\:ss");
+                // Minutes and seconds below an hour; from an hour on the hours come first, so a
+                // position of 1:05:30 shows as 1:05:30.
+                CurrentTimeText.Text = position.ToString(position.TotalHours >= 1 ? @"h\:mm\:ss" : @"m\:ss");
+                TotalTimeText.Text = duration.ToString(duration.TotalHours >= 1 ? @"h\:mm\:ss" : @"m\:ss");
             }
         }
 
@@ -572,6 +572,7 @@ new TrackItem {
 
         protected override void OnNavigatingFrom(NavigatingCancelEventArgs e)
         {
+            SystemNavigationManager.GetForCurrentView().BackRequested -= OnBackRequested;
             base.OnNavigatingFrom(e);
         }
 

@@ -63,6 +63,7 @@ namespace MusicApp
             SetupTimer();
             SetupMediaPlayerEvents();
             InitializeProgressTimer();
+            InitializeSystemMedia();
             LoadContent();
             DataContext = this;
         }
@@ -216,9 +217,9 @@ namespace MusicApp
 
                 ProgressSlider.Maximum = total.TotalSeconds;
                 ProgressSlider.Value = position.TotalSeconds;
-                // The "m:ss" format has no hours field; a 1:02:05 position would show as 2:05.
-                CurrentTimeText.Text = position.ToString(@"m\:ss");
-                TotalTimeText.Text = total.ToString(@"m\:ss");
+                // "m:ss" below an hour, "h:mm:ss" from an hour on, so a 1:02:05 position shows in full.
+                CurrentTimeText.Text = position.ToString(position.TotalHours >= 1 ? @"h\:mm\:ss" : @"m\:ss");
+                TotalTimeText.Text = total.ToString(total.TotalHours >= 1 ? @"h\:mm\:ss" : @"m\:ss");
             }
         }
 
@@ -586,8 +587,8 @@ namespace MusicApp
         {
             // Handle back button for menu
             var systemNavigationManager = SystemNavigationManager.GetForCurrentView();
-            // Subscribed each time the page is navigated to, so the handler is attached once per
-            // visit.
+            // Subscribed each time the page is navigated to and removed in OnNavigatingFrom, so
+            // the handler is attached once per visit.
             systemNavigationManager.BackRequested += OnBackRequested;
 
             base.OnNavigatedTo(e);
@@ -595,6 +596,7 @@ namespace MusicApp
 
         protected override void OnNavigatingFrom(NavigatingCancelEventArgs e)
         {
+            SystemNavigationManager.GetForCurrentView().BackRequested -= OnBackRequested;
             base.OnNavigatingFrom(e);
         }
 
@@ -750,14 +752,14 @@ namespace MusicApp
 
         private void ControlBarPlayButton_Click(object sender, RoutedEventArgs e)
         {
-            if (MediaPlayerElement.CurrentState == MediaElementState.Playing)
+            if (_mediaPlayer.PlaybackSession.PlaybackState == MediaPlaybackState.Playing)
             {
-                MediaPlayerElement.Pause();
+                _mediaPlayer.Pause();
                 UpdatePlayButtonIcon(false);
             }
             else
             {
-                MediaPlayerElement.Play();
+                _mediaPlayer.Play();
                 UpdatePlayButtonIcon(true);
             }
         }

@@ -312,10 +312,9 @@ namespace MusicApp
 
                 ProgressSlider.Maximum = duration.TotalSeconds;
                 ProgressSlider.Value = position.TotalSeconds;
-                // The "m" specifier is the minutes component only (0-59), so 1:02:05 is shown as
-                // 2:05.
-                CurrentTimeText.Text = position.ToString(@"m\:ss");
-                TotalTimeText.Text = duration.ToString(@"m\:ss");
+                // "m:ss" below an hour, "h:mm:ss" from an hour on, so 1:02:05 is shown in full.
+                CurrentTimeText.Text = position.ToString(position.TotalHours >= 1 ? @"h\:mm\:ss" : @"m\:ss");
+                TotalTimeText.Text = duration.ToString(duration.TotalHours >= 1 ? @"h\:mm\:ss" : @"m\:ss");
             }
         }
 
@@ -540,7 +539,7 @@ namespace MusicApp
         protected override void OnNavigatedTo(NavigationEventArgs e)
         {
             SystemNavigationManager navigationManager = SystemNavigationManager.GetForCurrentView();
-            // Subscribed on every arrival at this page, with no matching unsubscribe shown.
+            // Subscribed on every arrival at this page and removed in OnNavigatingFrom.
             navigationManager.BackRequested += OnBackRequested;
 
             // The player is shared across pages, so it may already be playing when this page
@@ -556,6 +555,7 @@ namespace MusicApp
 
         protected override void OnNavigatingFrom(NavigatingCancelEventArgs e)
         {
+            SystemNavigationManager.GetForCurrentView().BackRequested -= OnBackRequested;
             base.OnNavigatingFrom(e);
         }
 

@@ -304,7 +304,7 @@ namespace MusicApp
         private void InitializeProgressTimer()
         {
             progressTimer = new DispatcherTimer();
-            // Two ticks a second keeps the m:ss labels from lagging more than half a second.
+            // Two ticks a second keeps the time labels from lagging more than half a second.
             progressTimer.Interval = TimeSpan.FromMilliseconds(500);
             progressTimer.Tick += ProgressTimer_Tick;
         }
@@ -321,9 +321,9 @@ namespace MusicApp
                 ProgressSlider.Maximum = duration.TotalSeconds;
                 ProgressSlider.Value = position.TotalSeconds;
 
-                // The m:ss format drops hours, so a 1:05:00 track shows as 5:00.
-                CurrentTimeText.Text = position.ToString(@"m\:ss");
-                TotalTimeText.Text = duration.ToString(@"m\:ss");
+                // Hours are shown from an hour on, so a 1:05:00 track shows as 1:05:00.
+                CurrentTimeText.Text = position.ToString(position.TotalHours >= 1 ? @"h\:mm\:ss" : @"m\:ss");
+                TotalTimeText.Text = duration.ToString(duration.TotalHours >= 1 ? @"h\:mm\:ss" : @"m\:ss");
             }
         }
 

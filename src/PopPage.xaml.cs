@@ -355,10 +355,10 @@ namespace MusicApp
                 ProgressSlider.Maximum = duration.TotalSeconds;
                 ProgressSlider.Value = position.TotalSeconds;
 
-                // The m\:ss format uses the minutes component only. For example, 187 seconds shows
-                // as 3:07.
-                CurrentTimeText.Text = position.ToString(@"m\:ss");
-                TotalTimeText.Text = duration.ToString(@"m\:ss");
+                // Below an hour the format is m:ss, so 187 seconds shows as 3:07; from an hour on
+                // it is h:mm:ss.
+                CurrentTimeText.Text = position.ToString(position.TotalHours >= 1 ? @"h\:mm\:ss" : @"m\:ss");
+                TotalTimeText.Text = duration.ToString(duration.TotalHours >= 1 ? @"h\:mm\:ss" : @"m\:ss");
             }
         }
 

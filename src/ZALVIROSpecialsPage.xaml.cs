@@ -124,8 +124,8 @@ namespace MusicApp
                 ProgressSlider.Value = position.TotalSeconds;
                 
                 // Update time texts
-                CurrentTimeText.Text = position.ToString(@"m\:ss");
-                TotalTimeText.Text = duration.ToString(@"m\:ss");
+                CurrentTimeText.Text = position.ToString(position.TotalHours >= 1 ? @"h\:mm\:ss" : @"m\:ss");
+                TotalTimeText.Text = duration.ToString(duration.TotalHours >= 1 ? @"h\:mm\:ss" : @"m\:ss");
             }
         }
         
@@ -271,7 +271,8 @@ namespace MusicApp
         protected override void OnNavigatingFrom(NavigatingCancelEventArgs e)
         {
             base.OnNavigatingFrom(e);
-            // Don't unregister the back handler - let it stay for when user comes back
+            // Removed on leaving, so a system Back on another page doesn't also run this handler.
+            SystemNavigationManager.GetForCurrentView().BackRequested -= OnBackRequested;
         }
 
         private void OnBackRequested(object sender, BackRequestedEventArgs e)
