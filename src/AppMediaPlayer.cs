@@ -12,18 +12,25 @@ namespace MusicApp
     /// </summary>
     public static class AppMediaPlayer
     {
-        // Created with the class, before the first page subscribes to its events.
-        public static MediaPlayer Player { get; } = new MediaPlayer { AudioCategory = MediaPlayerAudioCategory.Media };
+        // Created with the class, before the first page subscribes to its events. Its automatic
+        // integration with the system media controls is off: the pages drive those controls
+        // themselves through SystemMediaTransportControls.GetForCurrentView().
+        public static MediaPlayer Player { get; } = new MediaPlayer
+        {
+            AudioCategory = MediaPlayerAudioCategory.Media,
+            CommandManager = { IsEnabled = false }
+        };
 
         /// <summary>
         /// Sets the track as the player's source, fills the system media display and starts
-        /// playback. A malformed audio address throws before anything changes.
+        /// playback. A malformed audio address throws before anything changes. Call it on the UI
+        /// thread: the system media controls belong to the current view.
         /// </summary>
         public static void PlayTrack(string audioPath, string title, string artist, string albumCoverPath)
         {
-            var item = new MediaPlaybackItem(MediaSource.CreateFromUri(new Uri(audioPath)));
+            var source = MediaSource.CreateFromUri(new Uri(audioPath));
 
-            var display = item.GetDisplayProperties();
+            var display = SystemMediaTransportControls.GetForCurrentView().DisplayUpdater;
             display.Type = MediaPlaybackType.Music;
             display.MusicProperties.Title = title ?? string.Empty;
             display.MusicProperties.Artist = artist ?? string.Empty;
@@ -36,9 +43,9 @@ namespace MusicApp
                 // A missing or malformed cover falls back to the bundled default image.
                 display.Thumbnail = RandomAccessStreamReference.CreateFromUri(new Uri("ms-appx:///Assets/DefaultAlbum.png"));
             }
-            item.ApplyDisplayProperties(display);
+            display.Update();
 
-            Player.Source = item;
+            Player.Source = source;
             Player.Play();
         }
     }

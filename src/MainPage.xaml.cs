@@ -137,6 +137,7 @@ namespace MusicApp
                     // outside this page, such as from system controls.
                     isPlaying = _mediaPlayer.PlaybackSession.PlaybackState == MediaPlaybackState.Playing;
                     UpdatePlayButtonIcon(isPlaying);
+                    UpdateSystemPlaybackStatus(isPlaying ? MediaPlaybackStatus.Playing : MediaPlaybackStatus.Paused);
                 });
             };
         }
@@ -729,6 +730,7 @@ namespace MusicApp
 
                 // Play media
                 _mediaPlayer.Source = MediaSource.CreateFromUri(new Uri(track.AudioPath));
+                _mediaPlayer.Play();
 
                 // Update system media controls
                 UpdateSystemMediaInfo(track);
