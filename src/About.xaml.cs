@@ -131,8 +131,12 @@ namespace MusicApp
             Storyboard.SetTargetProperty(animation, "X");
             var storyboard = new Storyboard();
             // Collapse only after the slide finishes, so the panel stays visible while moving off
-            // to X = 280, its own width, which places it fully outside the right edge.
-            storyboard.Completed += (s, args) => MenuPanel.Visibility = Visibility.Collapsed;
+            // to X = 280, its own width, which places it fully outside the right edge. A menu
+            // reopened meanwhile stays shown.
+            storyboard.Completed += (s, args) =>
+            {
+                if (!isMenuOpen) MenuPanel.Visibility = Visibility.Collapsed;
+            };
             storyboard.Children.Add(animation);
             storyboard.Begin();
 
