@@ -19,6 +19,8 @@ namespace MusicApp
         public ObservableCollection<TrackItem> AllTracks { get; set; }
         private DispatcherTimer progressTimer;
         private MediaPlayer _mediaPlayer;
+        // Kept so that OnNavigatingFrom can take this page's handlers off the shared player.
+        private Windows.Foundation.TypedEventHandler<MediaPlayer, object> _mediaOpenedHandler, _mediaEndedHandler, _stateChangedHandler;
         /// <summary>
         /// True once any track has been chosen, whether it is playing or paused, because
         /// currentTrackIndex stays at -1 until then.
@@ -51,7 +53,7 @@ namespace MusicApp
         {
             // MediaPlayer raises its events off the UI thread, so each handler sends its work
             // through the page dispatcher before touching any XAML element or page field.
-            _mediaPlayer.MediaOpened += async delegate (MediaPlayer s, object e)
+            _mediaPlayer.MediaOpened += _mediaOpenedHandler = async delegate (MediaPlayer s, object e)
             {
                 await base.Dispatcher.RunAsync(CoreDispatcherPriority.Normal, delegate
                 {
@@ -64,7 +66,7 @@ namespace MusicApp
                 });
             };
 
-            _mediaPlayer.MediaEnded += async delegate (MediaPlayer s, object e)
+            _mediaPlayer.MediaEnded += _mediaEndedHandler = async delegate (MediaPlayer s, object e)
             {
                 await base.Dispatcher.RunAsync(CoreDispatcherPriority.Normal, delegate
                 {
@@ -92,7 +94,7 @@ namespace MusicApp
                 });
             };
 
-            _mediaPlayer.CurrentStateChanged += async delegate (MediaPlayer s, object e)
+            _mediaPlayer.CurrentStateChanged += _stateChangedHandler = async delegate (MediaPlayer s, object e)
             {
                 await base.Dispatcher.RunAsync(CoreDispatcherPriority.Normal, delegate
                 {
@@ -1161,6 +1163,12 @@ namespace MusicApp
         protected override void OnNavigatingFrom(NavigatingCancelEventArgs e)
         {
             SystemNavigationManager.GetForCurrentView().BackRequested -= OnBackRequested;
+            // The shared player outlives this page, and a return builds a new page: this one's
+            // handlers come off the player, and its timer stops.
+            _mediaPlayer.MediaOpened -= _mediaOpenedHandler;
+            _mediaPlayer.MediaEnded -= _mediaEndedHandler;
+            _mediaPlayer.CurrentStateChanged -= _stateChangedHandler;
+            progressTimer?.Stop();
             base.OnNavigatingFrom(e);
         }
 

@@ -24,6 +24,8 @@ namespace MusicApp
         public ObservableCollection<TrackItem> ChillTracks { get; set; }
         public bool IsTrackPlaying => currentTrackIndex >= 0;
         private MediaPlayer _mediaPlayer;
+        // Kept so that OnNavigatingFrom can take this page's handlers off the shared player.
+        private Windows.Foundation.TypedEventHandler<MediaPlayer, object> _mediaOpenedHandler, _mediaEndedHandler, _stateChangedHandler;
         private int currentTrackIndex = -1;
         private bool isPlaying = false;
         private bool isMenuOpen = false;
@@ -37,18 +39,18 @@ namespace MusicApp
             _mediaPlayer = AppMediaPlayer.Player;
             SetupMediaPlayerEvents();
             InitializeProgressTimer();
+            InitializeSystemMedia();
             LoadChillTracks();
         }
 
         /// <summary>
         /// Each handler is added to the shared player every time a page instance is constructed,
-        /// and none of them are removed here. Handlers from earlier instances of this page stay
-        /// subscribed as well.
+        /// and kept in a field so that OnNavigatingFrom removes it when the page is left.
         /// </summary>
         private void SetupMediaPlayerEvents()
         {
             // Set up media opened event
-            _mediaPlayer.MediaOpened += async (s, e) =>
+            _mediaPlayer.MediaOpened += _mediaOpenedHandler = async (s, e) =>
             {
                 // MediaPlayer raises events off the UI thread. Every touch of XAML elements and
                 // page fields is therefore marshalled through the Dispatcher.
@@ -62,7 +64,7 @@ namespace MusicApp
             };
 
             // Set up media ended event
-            _mediaPlayer.MediaEnded += async (s, e) =>
+            _mediaPlayer.MediaEnded += _mediaEndedHandler = async (s, e) =>
             {
                 await Dispatcher.RunAsync(Windows.UI.Core.CoreDispatcherPriority.Normal, () =>
                 {
@@ -89,7 +91,7 @@ namespace MusicApp
             };
 
             // Set up playback state management
-            _mediaPlayer.CurrentStateChanged += async (s, e) =>
+            _mediaPlayer.CurrentStateChanged += _stateChangedHandler = async (s, e) =>
             {
                 await Dispatcher.RunAsync(Windows.UI.Core.CoreDispatcherPriority.Normal, () =>
                 {
@@ -97,6 +99,7 @@ namespace MusicApp
                     // started by the buttons are reflected here rather than set directly.
                     isPlaying = _mediaPlayer.PlaybackSession.PlaybackState == MediaPlaybackState.Playing;
                     UpdatePlayButtonIcon(isPlaying);
+                    UpdateSystemPlaybackStatus(isPlaying ? MediaPlaybackStatus.Playing : MediaPlaybackStatus.Paused);
                 });
             };
         }
@@ -141,6 +144,13 @@ namespace MusicApp
                 // until MediaOpened collapses it.
                 LoadingIndicator.Visibility = Visibility.Collapsed;
                 System.Diagnostics.Debug.WriteLine($"Error: {ex.Message}");
+            }
+
+            // An open full-screen view is filled again, so it shows the new track too, such as the
+            // next one after a track ends.
+            if (FullScreenPlayer.Visibility == Visibility.Visible)
+            {
+                OpenFullScreenPlayer();
             }
         }
 
@@ -524,6 +534,13 @@ namespace MusicApp
         {
             Windows.UI.Core.SystemNavigationManager.GetForCurrentView().BackRequested
                 -= OnBackRequested;
+            // The shared player and the system controls outlive this page, and a return builds a
+            // new page: this one's handlers come off them, and its timer stops.
+            _mediaPlayer.MediaOpened -= _mediaOpenedHandler;
+            _mediaPlayer.MediaEnded -= _mediaEndedHandler;
+            _mediaPlayer.CurrentStateChanged -= _stateChangedHandler;
+            SystemMediaTransportControls.GetForCurrentView().ButtonPressed -= SystemMediaControls_ButtonPressed;
+            progressTimer?.Stop();
 
             base.OnNavigatingFrom(e);
         }

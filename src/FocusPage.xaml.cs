@@ -20,6 +20,8 @@ namespace MusicApp
     {
         private DispatcherTimer progressTimer;
         private MediaPlayer _mediaPlayer;
+        // Kept so that OnNavigatingFrom can take this page's handlers off the shared player.
+        private Windows.Foundation.TypedEventHandler<MediaPlayer, object> _mediaOpenedHandler, _mediaEndedHandler, _stateChangedHandler;
 
         // Focus-specific tracks and playlist
         public ObservableCollection<TrackItem> FocusTracks { get; set; }
@@ -60,7 +62,7 @@ namespace MusicApp
         private void SetupMediaPlayerEvents()
         {
             // Subscribe to media player events
-            _mediaPlayer.MediaOpened += async (s, e) => 
+            _mediaPlayer.MediaOpened += _mediaOpenedHandler = async (s, e) => 
             {
                 // Access UI elements on the UI thread
                 await Dispatcher.RunAsync(Windows.UI.Core.CoreDispatcherPriority.Normal, () => 
@@ -82,16 +84,17 @@ namespace MusicApp
             };
             
             // When a track ends, playback moves on with wrap-around, so the list loops forever.
-            _mediaPlayer.MediaEnded += async (s, e) => 
+            _mediaPlayer.MediaEnded += _mediaEndedHandler = async (s, e) => 
             {
                 // Access UI elements on the UI thread
                 await Dispatcher.RunAsync(Windows.UI.Core.CoreDispatcherPriority.Normal, () => 
                 {
                     PlayNextTrack();
+                    UpdateFullScreenPlayer();
                 });
             };
             
-            _mediaPlayer.CurrentStateChanged += async (s, e) => 
+            _mediaPlayer.CurrentStateChanged += _stateChangedHandler = async (s, e) => 
             {
                 // Access UI elements on the UI thread
                 await Dispatcher.RunAsync(Windows.UI.Core.CoreDispatcherPriority.Normal, () => 
@@ -257,6 +260,7 @@ namespace MusicApp
                         if (FocusTracks.Count > 0)
                         {
                             PlayNextTrack();
+                            UpdateFullScreenPlayer();
                         }
                         break;
 
@@ -264,6 +268,7 @@ namespace MusicApp
                         if (FocusTracks.Count > 0)
                         {
                             PlayPreviousTrack();
+                            UpdateFullScreenPlayer();
                         }
                         break;
 
@@ -561,6 +566,13 @@ namespace MusicApp
 
             // Stop handling the system back button once this page is left
             Windows.UI.Core.SystemNavigationManager.GetForCurrentView().BackRequested -= OnBackRequested;
+            // The shared player and the system controls outlive this page, and a return builds a
+            // new page: this one's handlers come off them, and its timer stops.
+            _mediaPlayer.MediaOpened -= _mediaOpenedHandler;
+            _mediaPlayer.MediaEnded -= _mediaEndedHandler;
+            _mediaPlayer.CurrentStateChanged -= _stateChangedHandler;
+            SystemMediaTransportControls.GetForCurrentView().ButtonPressed -= SystemMediaControls_ButtonPressed;
+            progressTimer?.Stop();
             
             // Don't pause playback when navigating away - keep it running in background
         }

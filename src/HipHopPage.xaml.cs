@@ -29,6 +29,8 @@ namespace MusicApp
         private bool isPlaying = false;
         private bool isMenuOpen = false;
         private MediaPlayer _mediaPlayer;
+        // Kept so that OnNavigatingFrom can take this page's handlers off the shared player.
+        private TypedEventHandler<MediaPlayer, object> _mediaOpenedHandler, _mediaEndedHandler, _stateChangedHandler;
 
         private const string SPECIAL_TRACK_TITLE = "Betrayal LV.1 ( With Canva )";
         private const string BETRAYAL_VIDEO_PATH = "ms-appx:///Assets/Videos/canva.mp4";
@@ -50,7 +52,7 @@ namespace MusicApp
         {
             // MediaPlayer raises its events off the UI thread, so every handler goes through the
             // Dispatcher before it touches controls or page fields.
-            _mediaPlayer.MediaOpened += async (s, e) =>
+            _mediaPlayer.MediaOpened += _mediaOpenedHandler = async (s, e) =>
             {
                 await Dispatcher.RunAsync(CoreDispatcherPriority.Normal, () =>
                 {
@@ -70,15 +72,16 @@ namespace MusicApp
 
             // A finished track moves to the next one and wraps from the last track back to the
             // first.
-            _mediaPlayer.MediaEnded += async (s, e) =>
+            _mediaPlayer.MediaEnded += _mediaEndedHandler = async (s, e) =>
             {
                 await Dispatcher.RunAsync(CoreDispatcherPriority.Normal, () =>
                 {
                     PlayNextTrack();
+                    UpdateFullScreenPlayer();
                 });
             };
 
-            _mediaPlayer.CurrentStateChanged += async (s, e) =>
+            _mediaPlayer.CurrentStateChanged += _stateChangedHandler = async (s, e) =>
             {
                 await Dispatcher.RunAsync(CoreDispatcherPriority.Normal, () =>
                 {
@@ -231,6 +234,7 @@ namespace MusicApp
                         if (HipHopTracks.Count > 0)
                         {
                             PlayNextTrack();
+                            UpdateFullScreenPlayer();
                         }
                         break;
 
@@ -238,6 +242,7 @@ namespace MusicApp
                         if (HipHopTracks.Count > 0)
                         {
                             PlayPreviousTrack();
+                            UpdateFullScreenPlayer();
                         }
                         break;
 
@@ -573,6 +578,13 @@ new TrackItem {
         protected override void OnNavigatingFrom(NavigatingCancelEventArgs e)
         {
             SystemNavigationManager.GetForCurrentView().BackRequested -= OnBackRequested;
+            // The shared player and the system controls outlive this page, and a return builds a
+            // new page: this one's handlers come off them, and its timer stops.
+            _mediaPlayer.MediaOpened -= _mediaOpenedHandler;
+            _mediaPlayer.MediaEnded -= _mediaEndedHandler;
+            _mediaPlayer.CurrentStateChanged -= _stateChangedHandler;
+            SystemMediaTransportControls.GetForCurrentView().ButtonPressed -= SystemMediaControls_ButtonPressed;
+            progressTimer?.Stop();
             base.OnNavigatingFrom(e);
         }
 

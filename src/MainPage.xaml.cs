@@ -52,6 +52,8 @@ namespace MusicApp
         private bool isMenuOpen = false;
         private DispatcherTimer _timer;
         private MediaPlayer _mediaPlayer;
+        // Kept so that OnNavigatingFrom can take this page's handlers off the shared player.
+        private TypedEventHandler<MediaPlayer, object> _mediaOpenedHandler, _mediaEndedHandler, _stateChangedHandler;
         private SystemMediaTransportControls _systemMediaControls;
 
         public MainPage()
@@ -101,7 +103,7 @@ namespace MusicApp
         {
             // Media events are raised off the UI thread, so each handler marshals through the
             // Dispatcher before it touches controls or fields.
-            _mediaPlayer.MediaOpened += async (s, e) =>
+            _mediaPlayer.MediaOpened += _mediaOpenedHandler = async (s, e) =>
             {
                 await Dispatcher.RunAsync(CoreDispatcherPriority.Normal, () =>
                 {
@@ -114,7 +116,7 @@ namespace MusicApp
                 });
             };
 
-            _mediaPlayer.MediaEnded += async (s, e) =>
+            _mediaPlayer.MediaEnded += _mediaEndedHandler = async (s, e) =>
             {
                 await Dispatcher.RunAsync(CoreDispatcherPriority.Normal, () =>
                 {
@@ -129,7 +131,7 @@ namespace MusicApp
                 });
             };
 
-            _mediaPlayer.CurrentStateChanged += async (s, e) =>
+            _mediaPlayer.CurrentStateChanged += _stateChangedHandler = async (s, e) =>
             {
                 await Dispatcher.RunAsync(CoreDispatcherPriority.Normal, () =>
                 {
@@ -194,6 +196,13 @@ namespace MusicApp
 
             // Notify UI about track state change
             OnPropertyChanged(nameof(IsTrackPlaying));
+
+            // An open full-screen view is filled again, so it shows the new track too, such as the
+            // next one after a track ends.
+            if (FullScreenPlayer.Visibility == Visibility.Visible)
+            {
+                OpenFullScreenPlayer();
+            }
         }
 
         private void InitializeProgressTimer()
@@ -598,6 +607,14 @@ namespace MusicApp
         protected override void OnNavigatingFrom(NavigatingCancelEventArgs e)
         {
             SystemNavigationManager.GetForCurrentView().BackRequested -= OnBackRequested;
+            // The shared player and the system controls outlive this page, and a return builds a
+            // new page: this one's handlers come off them, and its progress timers stop.
+            _mediaPlayer.MediaOpened -= _mediaOpenedHandler;
+            _mediaPlayer.MediaEnded -= _mediaEndedHandler;
+            _mediaPlayer.CurrentStateChanged -= _stateChangedHandler;
+            _systemMediaControls.ButtonPressed -= SystemMediaControls_ButtonPressed;
+            progressTimer?.Stop();
+            fullScreenProgressTimer?.Stop();
             base.OnNavigatingFrom(e);
         }
 
@@ -742,6 +759,12 @@ namespace MusicApp
                 // Start progress timer
                 progressTimer?.Start();
                 fullScreenProgressTimer?.Start();
+
+                // An open full-screen view follows a system Next or Previous as well.
+                if (FullScreenPlayer.Visibility == Visibility.Visible)
+                {
+                    OpenFullScreenPlayer();
+                }
             }
             catch (Exception ex)
             {

@@ -27,6 +27,8 @@ namespace MusicApp
     {
         private DispatcherTimer progressTimer;
         private Windows.Media.Playback.MediaPlayer _mediaPlayer;
+        // Kept so that OnNavigatingFrom can take this page's handlers off the shared player.
+        private Windows.Foundation.TypedEventHandler<MediaPlayer, object> _mediaOpenedHandler, _mediaEndedHandler, _stateChangedHandler;
 
         private const string SPECIAL_TRACK_TITLE = "Midnight City";
         private const string MOOD_VIDEO_PATH = "ms-appx:///Assets/Videos/mood_canvas.mp4";
@@ -54,7 +56,7 @@ namespace MusicApp
 
         private void SetupMediaPlayerEvents()
         {
-            _mediaPlayer.MediaOpened += async (s, e) =>
+            _mediaPlayer.MediaOpened += _mediaOpenedHandler = async (s, e) =>
             {
                 // MediaPlayer raises its events off the UI thread, so every control update is
                 // marshalled through the page dispatcher.
@@ -73,17 +75,18 @@ namespace MusicApp
                 });
             };
 
-            _mediaPlayer.MediaEnded += async (s, e) =>
+            _mediaPlayer.MediaEnded += _mediaEndedHandler = async (s, e) =>
             {
                 await this.Dispatcher.RunAsync(CoreDispatcherPriority.Normal, () =>
                 {
                     // Because PlayNextTrack wraps, playback loops through the list endlessly while
                     // it has any tracks.
                     PlayNextTrack();
+                    UpdateFullScreenPlayer();
                 });
             };
 
-            _mediaPlayer.CurrentStateChanged += async (s, e) =>
+            _mediaPlayer.CurrentStateChanged += _stateChangedHandler = async (s, e) =>
             {
                 await this.Dispatcher.RunAsync(CoreDispatcherPriority.Normal, () =>
                 {
@@ -233,6 +236,7 @@ namespace MusicApp
                         if (MoodTracks.Count > 0)
                         {
                             PlayNextTrack();
+                            UpdateFullScreenPlayer();
                         }
                         break;
 
@@ -240,6 +244,7 @@ namespace MusicApp
                         if (MoodTracks.Count > 0)
                         {
                             PlayPreviousTrack();
+                            UpdateFullScreenPlayer();
                         }
                         break;
 
@@ -556,6 +561,13 @@ namespace MusicApp
         protected override void OnNavigatingFrom(NavigatingCancelEventArgs e)
         {
             SystemNavigationManager.GetForCurrentView().BackRequested -= OnBackRequested;
+            // The shared player and the system controls outlive this page, and a return builds a
+            // new page: this one's handlers come off them, and its timer stops.
+            _mediaPlayer.MediaOpened -= _mediaOpenedHandler;
+            _mediaPlayer.MediaEnded -= _mediaEndedHandler;
+            _mediaPlayer.CurrentStateChanged -= _stateChangedHandler;
+            SystemMediaTransportControls.GetForCurrentView().ButtonPressed -= SystemMediaControls_ButtonPressed;
+            progressTimer?.Stop();
             base.OnNavigatingFrom(e);
         }
 

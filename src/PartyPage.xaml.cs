@@ -35,6 +35,8 @@ namespace MusicApp
         private int currentTrackIndex = -1;
         private bool isPlaying = false;
         private MediaPlayer _mediaPlayer;
+        // Kept so that OnNavigatingFrom can take this page's handlers off the shared player.
+        private TypedEventHandler<MediaPlayer, object> _mediaOpenedHandler, _mediaEndedHandler, _stateChangedHandler;
         private bool isMenuOpen = false;
 
         public PartyPage()
@@ -50,9 +52,9 @@ namespace MusicApp
         private void SetupMediaPlayerEvents()
         {
             // The player comes from AppMediaPlayer.Player, so these handlers also fire for media
-            // started elsewhere; each new PartyPage subscribes again and never unsubscribes, so
-            // several page instances can react to one event.
-            _mediaPlayer.MediaOpened += async (s, e) =>
+            // started elsewhere; each new PartyPage subscribes again, and OnNavigatingFrom takes
+            // the handlers off when it is left, so only the shown page reacts.
+            _mediaPlayer.MediaOpened += _mediaOpenedHandler = async (s, e) =>
             {
                 // MediaOpened, MediaEnded and CurrentStateChanged are raised off the UI thread, so
                 // every handler marshals to the dispatcher before touching controls or page
@@ -73,15 +75,16 @@ namespace MusicApp
                 });
             };
 
-            _mediaPlayer.MediaEnded += async (s, e) =>
+            _mediaPlayer.MediaEnded += _mediaEndedHandler = async (s, e) =>
             {
                 await Dispatcher.RunAsync(CoreDispatcherPriority.Normal, () =>
                 {
                     PlayNextTrack();
+                    UpdateFullScreenPlayer();
                 });
             };
 
-            _mediaPlayer.CurrentStateChanged += async (s, e) =>
+            _mediaPlayer.CurrentStateChanged += _stateChangedHandler = async (s, e) =>
             {
                 await Dispatcher.RunAsync(CoreDispatcherPriority.Normal, () =>
                 {
@@ -238,6 +241,7 @@ namespace MusicApp
                         if (PartyTracks.Count > 0)
                         {
                             PlayNextTrack();
+                            UpdateFullScreenPlayer();
                         }
                         break;
 
@@ -245,6 +249,7 @@ namespace MusicApp
                         if (PartyTracks.Count > 0)
                         {
                             PlayPreviousTrack();
+                            UpdateFullScreenPlayer();
                         }
                         break;
 
@@ -479,6 +484,13 @@ namespace MusicApp
         protected override void OnNavigatingFrom(NavigatingCancelEventArgs e)
         {
             SystemNavigationManager.GetForCurrentView().BackRequested -= OnBackRequested;
+            // The shared player and the system controls outlive this page, and a return builds a
+            // new page: this one's handlers come off them, and its timer stops.
+            _mediaPlayer.MediaOpened -= _mediaOpenedHandler;
+            _mediaPlayer.MediaEnded -= _mediaEndedHandler;
+            _mediaPlayer.CurrentStateChanged -= _stateChangedHandler;
+            SystemMediaTransportControls.GetForCurrentView().ButtonPressed -= SystemMediaControls_ButtonPressed;
+            progressTimer?.Stop();
             base.OnNavigatingFrom(e);
         }
 

@@ -24,6 +24,8 @@ namespace MusicApp
         public ObservableCollection<TrackItem> PopTracks { get; set; }
         private DispatcherTimer progressTimer;
         private MediaPlayer _mediaPlayer;
+        // Kept so that OnNavigatingFrom can take this page's handlers off the shared player.
+        private Windows.Foundation.TypedEventHandler<MediaPlayer, object> _mediaOpenedHandler, _mediaEndedHandler, _stateChangedHandler;
         private int currentTrackIndex = -1;
         private bool isPlaying = false;
         private bool isMenuOpen = false;
@@ -38,12 +40,13 @@ namespace MusicApp
             _mediaPlayer = AppMediaPlayer.Player;
             SetupMediaPlayerEvents();
             InitializeProgressTimer();
+            InitializeSystemMedia();
             LoadPopTracks();
         }
 
         private void SetupMediaPlayerEvents()
         {
-            _mediaPlayer.MediaOpened += async (s, e) =>
+            _mediaPlayer.MediaOpened += _mediaOpenedHandler = async (s, e) =>
             {
                 // MediaPlayer raises its events off the UI thread. Every control and field update
                 // has to be marshalled through the Dispatcher.
@@ -56,7 +59,7 @@ namespace MusicApp
                 });
             };
 
-            _mediaPlayer.MediaEnded += async (s, e) =>
+            _mediaPlayer.MediaEnded += _mediaEndedHandler = async (s, e) =>
             {
                 await Dispatcher.RunAsync(CoreDispatcherPriority.Normal, () =>
                 {
@@ -83,7 +86,7 @@ namespace MusicApp
                 });
             };
 
-            _mediaPlayer.CurrentStateChanged += async (s, e) =>
+            _mediaPlayer.CurrentStateChanged += _stateChangedHandler = async (s, e) =>
             {
                 await Dispatcher.RunAsync(CoreDispatcherPriority.Normal, () =>
                 {
@@ -92,6 +95,7 @@ namespace MusicApp
                     // elsewhere rely on this handler to refresh the icons.
                     isPlaying = _mediaPlayer.PlaybackSession.PlaybackState == MediaPlaybackState.Playing;
                     UpdatePlayButtonIcon(isPlaying);
+                    UpdateSystemPlaybackStatus(isPlaying ? MediaPlaybackStatus.Playing : MediaPlaybackStatus.Paused);
                 });
             };
         }
@@ -130,6 +134,13 @@ namespace MusicApp
             {
                 LoadingIndicator.Visibility = Visibility.Collapsed;
                 Debug.WriteLine($"Error: {ex.Message}");
+            }
+
+            // An open full-screen view is filled again, so it shows the new track too, such as the
+            // next one after a track ends.
+            if (FullScreenPlayer.Visibility == Visibility.Visible)
+            {
+                OpenFullScreenPlayer();
             }
         }
 
@@ -474,6 +485,13 @@ namespace MusicApp
         {
             SystemNavigationManager.GetForCurrentView()
                 .BackRequested -= OnBackRequested;
+            // The shared player and the system controls outlive this page, and a return builds a
+            // new page: this one's handlers come off them, and its timer stops.
+            _mediaPlayer.MediaOpened -= _mediaOpenedHandler;
+            _mediaPlayer.MediaEnded -= _mediaEndedHandler;
+            _mediaPlayer.CurrentStateChanged -= _stateChangedHandler;
+            SystemMediaTransportControls.GetForCurrentView().ButtonPressed -= SystemMediaControls_ButtonPressed;
+            progressTimer?.Stop();
 
             base.OnNavigatingFrom(e);
         }

@@ -25,6 +25,8 @@ namespace MusicApp
         /// </summary>
         private DispatcherTimer progressTimer;
         private MediaPlayer _mediaPlayer;
+        // Kept so that OnNavigatingFrom can take this page's handlers off the shared player.
+        private TypedEventHandler<MediaPlayer, object> _mediaOpenedHandler, _mediaEndedHandler, _stateChangedHandler;
         /// <summary>
         /// Index into ZALVIROTracks of the track last passed to PlayMusic; -1 means nothing has been
         /// chosen yet, and the play buttons and control bar tap check for this.
@@ -53,7 +55,7 @@ namespace MusicApp
         {
             // Media player events arrive off the UI thread, so every handler marshals onto the
             // page's Dispatcher before touching controls or fields.
-            _mediaPlayer.MediaOpened += async (s, e) =>
+            _mediaPlayer.MediaOpened += _mediaOpenedHandler = async (s, e) =>
             {
                 await Dispatcher.RunAsync(CoreDispatcherPriority.Normal, () =>
                 {
@@ -66,7 +68,7 @@ namespace MusicApp
 
             // Advances in a loop: with 17 tracks, index 16 ends and (16 + 1) % 17 = 0 starts the
             // first again.
-            _mediaPlayer.MediaEnded += async (s, e) =>
+            _mediaPlayer.MediaEnded += _mediaEndedHandler = async (s, e) =>
             {
                 await Dispatcher.RunAsync(CoreDispatcherPriority.Normal, () =>
                 {
@@ -93,7 +95,7 @@ namespace MusicApp
 
             // Keeps isPlaying and both icons in line with the real player state, including pauses
             // made outside this page.
-            _mediaPlayer.CurrentStateChanged += async (s, e) =>
+            _mediaPlayer.CurrentStateChanged += _stateChangedHandler = async (s, e) =>
             {
                 await Dispatcher.RunAsync(CoreDispatcherPriority.Normal, () =>
                 {
@@ -202,6 +204,13 @@ namespace MusicApp
                 LoadingIndicator.Visibility = Visibility.Collapsed;
                 Debug.WriteLine($"Error: {ex.Message}");
             }
+
+            // An open full-screen view is filled again, so it shows the new track too, such as the
+            // next one after a track ends.
+            if (FullScreenPlayer.Visibility == Visibility.Visible)
+            {
+                OpenFullScreenPlayer();
+            }
         }
 
         private void ZALVIROTrackPlay_Click(object sender, RoutedEventArgs e)
@@ -273,6 +282,12 @@ namespace MusicApp
             base.OnNavigatingFrom(e);
             // Removed on leaving, so a system Back on another page doesn't also run this handler.
             SystemNavigationManager.GetForCurrentView().BackRequested -= OnBackRequested;
+            // The shared player outlives this page, and a return builds a new page: this one's
+            // handlers come off the player, and its timer stops.
+            _mediaPlayer.MediaOpened -= _mediaOpenedHandler;
+            _mediaPlayer.MediaEnded -= _mediaEndedHandler;
+            _mediaPlayer.CurrentStateChanged -= _stateChangedHandler;
+            progressTimer?.Stop();
         }
 
         private void OnBackRequested(object sender, BackRequestedEventArgs e)
