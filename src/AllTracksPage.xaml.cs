@@ -53,9 +53,9 @@ namespace MusicApp
         {
             // MediaPlayer raises its events off the UI thread, so each handler sends its work
             // through the page dispatcher before touching any XAML element or page field.
-            _mediaPlayer.MediaOpened += _mediaOpenedHandler = async delegate (MediaPlayer s, object e)
+            _mediaPlayer.MediaOpened += _mediaOpenedHandler = async (s, e) =>
             {
-                await base.Dispatcher.RunAsync(CoreDispatcherPriority.Normal, delegate
+                await Dispatcher.RunAsync(CoreDispatcherPriority.Normal, () =>
                 {
                     LoadingIndicator.Visibility = Visibility.Collapsed;
                     isPlaying = true;
@@ -66,9 +66,9 @@ namespace MusicApp
                 });
             };
 
-            _mediaPlayer.MediaEnded += _mediaEndedHandler = async delegate (MediaPlayer s, object e)
+            _mediaPlayer.MediaEnded += _mediaEndedHandler = async (s, e) =>
             {
-                await base.Dispatcher.RunAsync(CoreDispatcherPriority.Normal, delegate
+                await Dispatcher.RunAsync(CoreDispatcherPriority.Normal, () =>
                 {
                     // The count is checked first because the modulo below would divide by zero on
                     // an empty list.
@@ -94,9 +94,9 @@ namespace MusicApp
                 });
             };
 
-            _mediaPlayer.CurrentStateChanged += _stateChangedHandler = async delegate (MediaPlayer s, object e)
+            _mediaPlayer.CurrentStateChanged += _stateChangedHandler = async (s, e) =>
             {
-                await base.Dispatcher.RunAsync(CoreDispatcherPriority.Normal, delegate
+                await Dispatcher.RunAsync(CoreDispatcherPriority.Normal, () =>
                 {
                     // The state is read again when the dispatched work runs, not when the event
                     // fires, so the icon follows the latest state even if several changes are
