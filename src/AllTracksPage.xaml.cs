@@ -1363,11 +1363,11 @@ namespace MusicApp
             for (int i = 0; i < childrenCount; i++)
             {
                 var child = VisualTreeHelper.GetChild(parent, i);
-                var childType = child as T;
+                var typedChild = child as T;
 
                 // Only elements that are not a T are searched deeper. A T whose name does not
                 // match is skipped without looking inside it.
-                if (childType == null)
+                if (typedChild == null)
                 {
                     foundChild = FindChild<T>(child, childName);
                     if (foundChild != null) break;

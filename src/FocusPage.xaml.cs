@@ -542,10 +542,10 @@ namespace MusicApp
         protected override void OnNavigatedTo(NavigationEventArgs e)
         {
             // Subscribe to system back button
-            var systemBackButton = Windows.UI.Core.SystemNavigationManager.GetForCurrentView();
+            var systemNavigationManager = Windows.UI.Core.SystemNavigationManager.GetForCurrentView();
             // The subscription is paired with the removal in OnNavigatingFrom. Without that
             // pairing, a handler would pile up on each return to this page.
-            systemBackButton.BackRequested += OnBackRequested;
+            systemNavigationManager.BackRequested += OnBackRequested;
             
             // Sync UI with current playback state if returning from another page
             if (_mediaPlayer.PlaybackSession.PlaybackState == Windows.Media.Playback.MediaPlaybackState.Playing)

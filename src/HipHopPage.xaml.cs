@@ -455,10 +455,10 @@ new TrackItem {
 
             // The icon is set from isPlaying here because it can be out of date while the panel is
             // hidden.
-            SymbolIcon mockPlayButtonSymbol = FindChild<SymbolIcon>(FullScreenPlayButton, "FullScreenPlayIcon");
-            if (mockPlayButtonSymbol != null)
+            SymbolIcon fullScreenSymbol = FindChild<SymbolIcon>(FullScreenPlayButton, "FullScreenPlayIcon");
+            if (fullScreenSymbol != null)
             {
-                mockPlayButtonSymbol.Symbol = isPlaying ? Symbol.Pause : Symbol.Play;
+                fullScreenSymbol.Symbol = isPlaying ? Symbol.Pause : Symbol.Play;
             }
 
             FullScreenPlayer.Visibility = Visibility.Visible;
@@ -680,10 +680,10 @@ new TrackItem {
 
         private void UpdatePlayButtonIcon(bool playing)
         {
-            SymbolIcon mockPlayButtonSymbol = FindChild<SymbolIcon>(ControlBarPlayButton, "PlayPauseIcon");
-            if (mockPlayButtonSymbol != null)
+            SymbolIcon controlBarSymbol = FindChild<SymbolIcon>(ControlBarPlayButton, "PlayPauseIcon");
+            if (controlBarSymbol != null)
             {
-                mockPlayButtonSymbol.Symbol = playing ? Symbol.Pause : Symbol.Play;
+                controlBarSymbol.Symbol = playing ? Symbol.Pause : Symbol.Play;
             }
 
             SymbolIcon fullScreenSymbol = FindChild<SymbolIcon>(FullScreenPlayButton, "FullScreenPlayIcon");

@@ -694,8 +694,8 @@ namespace MusicApp
             {
                 var child = VisualTreeHelper.GetChild(parent, i);
 
-                T childType = child as T;
-                if (childType == null)
+                T typedChild = child as T;
+                if (typedChild == null)
                 {
                     foundChild = FindChild<T>(child, childName);
                     if (foundChild != null) break;

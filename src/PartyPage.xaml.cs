@@ -622,8 +622,8 @@ namespace MusicApp
 
                 // The search only goes into children that are not T, so a matching element nested
                 // inside another T is never found.
-                T childType = child as T;
-                if (childType == null)
+                T typedChild = child as T;
+                if (typedChild == null)
                 {
                     foundChild = FindChild<T>(child, childName);
                     if (foundChild != null) break;

@@ -676,9 +676,9 @@ namespace MusicApp
             {
                 var child = VisualTreeHelper.GetChild(parent, i);
                 
-                T childType = child as T;
+                T typedChild = child as T;
                 
-                if (childType == null)
+                if (typedChild == null)
                 {
                     foundChild = FindChild<T>(child, childName);
                     if (foundChild != null) break;
