@@ -739,13 +739,13 @@ namespace MusicApp
                 {
                     if (child is FrameworkElement frameworkElement && frameworkElement.Name == childName)
                     {
-                        foundChild = (T)child;
+                        foundChild = typedChild;
                         break;
                     }
                 }
                 else
                 {
-                    foundChild = (T)child;
+                    foundChild = typedChild;
                     break;
                 }
             }

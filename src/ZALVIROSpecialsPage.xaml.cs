@@ -482,13 +482,13 @@ namespace MusicApp
                     var frameworkElement = child as FrameworkElement;
                     if (frameworkElement != null && frameworkElement.Name == childName)
                     {
-                        foundChild = (T)child;
+                        foundChild = typedChild;
                         break;
                     }
                 }
                 else
                 {
-                    foundChild = (T)child;
+                    foundChild = typedChild;
                     break;
                 }
             }
