@@ -950,7 +950,7 @@ namespace MusicApp
         private void MediaPlayer_MediaOpened(object sender, RoutedEventArgs e)
         {
             // Hide loading indicator
-            var dispatcher = Dispatcher.RunAsync(CoreDispatcherPriority.Normal, () =>
+            _ = Dispatcher.RunAsync(CoreDispatcherPriority.Normal, () =>
             {
                 LoadingIndicator.Visibility = Visibility.Collapsed;
             });
@@ -1030,9 +1030,9 @@ namespace MusicApp
 
         private void MediaPlayer_MediaEnded(object sender, RoutedEventArgs e)
         {
-            // The returned operation is kept in a local and not awaited, so the handler returns
+            // The returned operation is discarded, not awaited, so the handler returns
             // while the UI work is still queued.
-            var dispatcher = Dispatcher.RunAsync(CoreDispatcherPriority.Normal, () =>
+            _ = Dispatcher.RunAsync(CoreDispatcherPriority.Normal, () =>
             {
                 if (isRepeating)
                 {
@@ -1062,7 +1062,7 @@ namespace MusicApp
         private void MediaPlayer_MediaFailed(object sender, ExceptionRoutedEventArgs e)
         {
             // The lambda is async so the error dialog can be awaited on the UI thread.
-            var dispatcher = Dispatcher.RunAsync(CoreDispatcherPriority.Normal, async () =>
+            _ = Dispatcher.RunAsync(CoreDispatcherPriority.Normal, async () =>
             {
                 LoadingIndicator.Visibility = Visibility.Collapsed;
                 isPlaying = false;
