@@ -1107,7 +1107,7 @@ namespace MusicApp
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
 
-        private void Button_Click(object sender, RoutedEventArgs e)
+        private void MenuLogout_Click(object sender, RoutedEventArgs e)
         {
             // Clears the login state before navigating, so LoginPage starts signed out.
             LoginPage.Logout();
