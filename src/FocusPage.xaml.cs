@@ -162,7 +162,7 @@ namespace MusicApp
             catch (Exception ex)
             {
                 LoadingIndicator.Visibility = Visibility.Collapsed;
-                System.Diagnostics.Debug.WriteLine($"Error: {ex.Message}");
+                Debug.WriteLine($"Error: {ex.Message}");
             }
         }
         
@@ -221,7 +221,7 @@ namespace MusicApp
             systemMediaControls.PlaybackStatus = MediaPlaybackStatus.Stopped;
             
             // The system controls start as Stopped until a track actually opens.
-            System.Diagnostics.Debug.WriteLine("System media controls initialized");
+            Debug.WriteLine("System media controls initialized");
         }
         
         private async void SystemMediaControls_ButtonPressed(SystemMediaTransportControls sender, SystemMediaTransportControlsButtonPressedEventArgs args)
@@ -229,7 +229,7 @@ namespace MusicApp
             // Need to dispatch to UI thread
             await Dispatcher.RunAsync(Windows.UI.Core.CoreDispatcherPriority.Normal, () =>
             {
-                System.Diagnostics.Debug.WriteLine($"System media button pressed: {args.Button}");
+                Debug.WriteLine($"System media button pressed: {args.Button}");
 
                 switch (args.Button)
                 {
@@ -314,7 +314,7 @@ namespace MusicApp
             }
             catch (Exception ex)
             {
-                System.Diagnostics.Debug.WriteLine($"Error setting thumbnail: {ex.Message}");
+                Debug.WriteLine($"Error setting thumbnail: {ex.Message}");
                 // Fallback to default album art
                 try
                 {
@@ -496,7 +496,7 @@ namespace MusicApp
         {
             // Play state is read from the session so the toggle matches reality after a system
             // pause. The icon itself is updated by CurrentStateChanged, not here.
-            if (_mediaPlayer.PlaybackSession.PlaybackState == Windows.Media.Playback.MediaPlaybackState.Playing)
+            if (_mediaPlayer.PlaybackSession.PlaybackState == MediaPlaybackState.Playing)
             {
                 _mediaPlayer.Pause();
             }
@@ -508,7 +508,7 @@ namespace MusicApp
 
         private void FullScreenPlayButton_Click(object sender, RoutedEventArgs e)
         {
-            if (_mediaPlayer.PlaybackSession.PlaybackState == Windows.Media.Playback.MediaPlaybackState.Playing)
+            if (_mediaPlayer.PlaybackSession.PlaybackState == MediaPlaybackState.Playing)
             {
                 _mediaPlayer.Pause();
             }
@@ -548,7 +548,7 @@ namespace MusicApp
             systemNavigationManager.BackRequested += OnBackRequested;
             
             // Sync UI with current playback state if returning from another page
-            if (_mediaPlayer.PlaybackSession.PlaybackState == Windows.Media.Playback.MediaPlaybackState.Playing)
+            if (_mediaPlayer.PlaybackSession.PlaybackState == MediaPlaybackState.Playing)
             {
                 // This resyncs the icon when returning to the page while shared playback
                 // continues.

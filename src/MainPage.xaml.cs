@@ -167,7 +167,7 @@ namespace MusicApp
             try
             {
                 // Load the cover art
-                ControlBarCover.Source = new Windows.UI.Xaml.Media.Imaging.BitmapImage(new Uri(trackItem.AlbumCoverPath));
+                ControlBarCover.Source = new BitmapImage(new Uri(trackItem.AlbumCoverPath));
                 // Sets the blurred background to the same cover as the control bar so the two stay
                 // in step.
                 BlurredCoverSource.UriSource = new Uri(trackItem.AlbumCoverPath);
@@ -1076,7 +1076,7 @@ namespace MusicApp
         private void FullScreenPlayButton_Click(object sender, RoutedEventArgs e)
         {
             // Play is only issued once a track has been chosen, so there is a source to resume.
-            if (_mediaPlayer.PlaybackSession.PlaybackState == Windows.Media.Playback.MediaPlaybackState.Playing)
+            if (_mediaPlayer.PlaybackSession.PlaybackState == MediaPlaybackState.Playing)
             {
                 _mediaPlayer.Pause();
             }

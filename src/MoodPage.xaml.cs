@@ -26,7 +26,7 @@ namespace MusicApp
     public sealed partial class MoodPage : Page
     {
         private DispatcherTimer progressTimer;
-        private Windows.Media.Playback.MediaPlayer _mediaPlayer;
+        private MediaPlayer _mediaPlayer;
         // Kept so that OnNavigatingFrom can take this page's handlers off the shared player.
         private Windows.Foundation.TypedEventHandler<MediaPlayer, object> _mediaOpenedHandler, _mediaEndedHandler, _stateChangedHandler;
 

@@ -209,7 +209,7 @@ namespace MusicApp
                                             SystemMediaTransportControlsButtonPressedEventArgs args)
         {
             // ButtonPressed is raised off the UI thread, so the switch runs on the dispatcher.
-            await Dispatcher.RunAsync(Windows.UI.Core.CoreDispatcherPriority.Normal, () =>
+            await Dispatcher.RunAsync(CoreDispatcherPriority.Normal, () =>
             {
                 Debug.WriteLine($"System media button pressed: {args.Button}");
 
